@@ -16,6 +16,7 @@ namespace KNmDcadoBD.ServiceReference {
         object AS_DataRequest(string ProviderName, object[] Data);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmDcadoWCF/AS_GetProviderNames", ReplyAction="http://kactus/IKNmDcadoWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_GetProviderNames();
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmDcadoWCF/AS_GetParams", ReplyAction="http://kactus/IKNmDcadoWCF/AS_GetParamsResponse")]

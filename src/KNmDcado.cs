@@ -357,13 +357,17 @@ namespace KNmDcadoBD
             }
         }
         /// <summary>
-        /// Replaces the channel without closing the previous one. Every later call goes through the
-        /// new channel.
+        /// Aborts the previous channel and replaces it. Every later call goes through the new
+        /// channel.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<KNmDcadoBD.ServiceReference.IKNmDcadoWCF>(valueA, valueB).Channel;
 
                

@@ -19,6 +19,8 @@ namespace KactusDiscovery
                 new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/KNmDcadoWCF"));
             SerializadorTiposConocidos.Aplicar(lFabrica.Endpoint);
             Channel = lFabrica.CreateChannel();
+            // The factory serves only this channel, so it goes when the channel is closed or aborted.
+            ((ICommunicationObject)Channel).Closed += delegate { lFabrica.Abort(); };
         }
     }
 

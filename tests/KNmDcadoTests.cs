@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using AppServer;
 using KNmDcadoBD;
 using Xunit;
@@ -66,6 +67,8 @@ namespace KNmDcadoBD.Tests
         {
             IDataBridge lPuente = Conectar();
             Assert.Equal(new object[] { "ana" }, (object[])g_datos);
+            lPuente.Set_Appserver("localhost", g_puerto.ToString());
+            Assert.True(SpinWait.SpinUntil(() => g_salida.ToString().Contains("Fin de sesión"), 5000));
 
             Assert.Equal(1, lPuente.ProgramLogin(new object[] { "", "clave" }, out g_datos, out g_error));
             Assert.Equal("Usuario vacío", g_error);

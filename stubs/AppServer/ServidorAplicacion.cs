@@ -9,7 +9,7 @@ using KNmDcadoBD.ServiceReference;
 namespace AppServer
 {
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
-    public class ServidorAplicacion : IKNmDcadoWCF
+    public class ServidorAplicacion : IKNmDcadoWCF, IDisposable
     {
         private static readonly List<string> g_proveedores = new List<string>();
         private string g_usuario;
@@ -31,6 +31,14 @@ namespace AppServer
                 new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + pPuerto + "/KNmDcadoWCF"));
             host.Open();
             return host;
+        }
+
+        /// <summary>
+        /// Called when the session's channel closes or is aborted.
+        /// </summary>
+        public void Dispose()
+        {
+            Console.WriteLine("Fin de sesión");
         }
 
         /// <summary>

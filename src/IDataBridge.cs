@@ -14,7 +14,7 @@ namespace KNmDcadoBD
         /// Must be called before any other member, because every call uses the channel created
         /// here.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pServidor, string pPuerto);
        
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);

@@ -25,7 +25,7 @@ namespace KNmDcadoBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             // Only a return of 1 counts as a failed login. ProgramLogin returns 0 when the login
             // call itself hits a communication error or timeout, so that case does not throw here.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -315,8 +315,8 @@ namespace KNmDcadoBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
 
         /// <summary>
         /// The input is stored before the cast, so it is kept even when the call fails. The input
@@ -360,15 +360,15 @@ namespace KNmDcadoBD
         /// Aborts the previous channel and replaces it. Every later call goes through the new
         /// channel.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pServidor, string pPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = pServidor;
+            g_puerto = pPuerto;
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<KNmDcadoBD.ServiceReference.IKNmDcadoWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<KNmDcadoBD.ServiceReference.IKNmDcadoWCF>(pServidor, pPuerto).Channel;
 
                
         }

@@ -6,17 +6,17 @@ using System.ServiceModel.Description;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens the net.tcp channel to the application server. valueA is the server's host name and
-    /// valueB its TCP port.
+    /// Opens the net.tcp channel to the application server: pServidor is its host name, pPuerto
+    /// its TCP port.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string pServidor, string pPuerto)
         {
             ChannelFactory<T> lFabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/KNmDcadoWCF"));
+                new EndpointAddress("net.tcp://" + pServidor + ":" + pPuerto + "/KNmDcadoWCF"));
             SerializadorTiposConocidos.Aplicar(lFabrica.Endpoint);
             Channel = lFabrica.CreateChannel();
             // The factory serves only this channel, so it goes when the channel is closed or aborted.

@@ -12,7 +12,7 @@ namespace KNmDcadoBD
     public class KNmDcado :IDataBridge, Midas.IAppServer, IDisposable
     {
         private KNmDcadoBD.ServiceReference.IKNmDcadoWCF com;
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
        
         public KNmDcado()
         {
@@ -183,8 +183,8 @@ namespace KNmDcadoBD
             }
             catch (System.TimeoutException ex)
             {
-                // The exception text is replaced by the fixed inactivity message in Message.
-                throw (new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message));
+                // The exception text is replaced by the fixed inactivity message.
+                throw (new System.Runtime.InteropServices.COMException(ex.GetType().FullName + MensajeInactividad));
             }
             catch (System.Exception ex)
             {
@@ -213,7 +213,7 @@ namespace KNmDcadoBD
             }
             catch (System.TimeoutException ex)
             {
-                throw (new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message));
+                throw (new System.Runtime.InteropServices.COMException(ex.GetType().FullName + MensajeInactividad));
             }
             catch (System.Exception ex)
             {              
@@ -241,7 +241,7 @@ namespace KNmDcadoBD
             }
             catch (System.TimeoutException ex)
             {
-                throw (new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message));
+                throw (new System.Runtime.InteropServices.COMException(ex.GetType().FullName + MensajeInactividad));
             }
             catch (System.Exception ex)
             {
@@ -269,7 +269,7 @@ namespace KNmDcadoBD
             }
             catch (System.TimeoutException ex)
             {
-                throw (new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message));
+                throw (new System.Runtime.InteropServices.COMException(ex.GetType().FullName + MensajeInactividad));
             }
             catch (System.Exception ex)
             {
@@ -297,7 +297,7 @@ namespace KNmDcadoBD
             }
             catch (System.TimeoutException ex)
             {
-                throw (new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message));
+                throw (new System.Runtime.InteropServices.COMException(ex.GetType().FullName + MensajeInactividad));
             }
              catch (System.Exception ex)
             {
@@ -407,12 +407,12 @@ namespace KNmDcadoBD
             {
                 // The type name is joined to the message with no separator, for example
                 // "System.TimeoutException" followed directly by the text.
-                throw new System.Runtime.InteropServices.COMException(ce.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ce.GetType().FullName + MensajeInactividad);
             }
             
             catch (System.TimeoutException tm)
             {
-                throw new System.Runtime.InteropServices.COMException(tm.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(tm.GetType().FullName + MensajeInactividad);
             } 
             catch (System.Exception ex)
             {
@@ -436,11 +436,11 @@ namespace KNmDcadoBD
             }
              catch (System.ServiceModel.CommunicationException ce)
             {
-                throw new System.Runtime.InteropServices.COMException(ce.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ce.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException tm)
             {               
-                throw new System.Runtime.InteropServices.COMException(tm.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tm.GetType().FullName + "  " + MensajeInactividad);
             } 
             catch (System.Exception ex)
             {
@@ -462,11 +462,11 @@ namespace KNmDcadoBD
             }
             catch (System.ServiceModel.CommunicationException ce)
             {
-                throw new System.Runtime.InteropServices.COMException(ce.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ce.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException tm)
             {               
-                throw new System.Runtime.InteropServices.COMException(tm.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tm.GetType().FullName + "  " + MensajeInactividad);
             } 
             catch (System.Exception ex)
             {
@@ -491,11 +491,11 @@ namespace KNmDcadoBD
             }
              catch (System.ServiceModel.CommunicationException ce)
             {
-                throw new System.Runtime.InteropServices.COMException(ce.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ce.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException tm)
             {               
-                throw new System.Runtime.InteropServices.COMException(tm.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tm.GetType().FullName + "  " + MensajeInactividad);
             } 
             catch (System.Exception ex)
             {
@@ -519,11 +519,11 @@ namespace KNmDcadoBD
             }
              catch (System.ServiceModel.CommunicationException ce)
             {
-                throw new System.Runtime.InteropServices.COMException(ce.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ce.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException tm)
             {               
-                throw new System.Runtime.InteropServices.COMException(tm.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tm.GetType().FullName + "  " + MensajeInactividad);
                  
             } 
             catch (System.Exception ex)
@@ -547,11 +547,11 @@ namespace KNmDcadoBD
             }
             catch (System.ServiceModel.CommunicationException ce)
             {
-                throw new System.Runtime.InteropServices.COMException(ce.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ce.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException tm)
             {               
-                throw new System.Runtime.InteropServices.COMException(tm.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tm.GetType().FullName + "  " + MensajeInactividad);
             } 
              catch (System.Exception ex)
             {

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
-using System.ServiceModel.Description;
 using KactusDiscovery;
 namespace KNmDcadoBD
 {
@@ -510,8 +509,7 @@ namespace KNmDcadoBD
             try
             {
                 object[] lObjetoData = (object[])pDataIN;
-                int r = com.GenerarRMT(lObjetoData);
-                return r;
+                return com.GenerarRMT(lObjetoData);
             }
             catch (System.ServiceModel.FaultException fe)
             {                
